@@ -1,0 +1,10 @@
+namespace vstoStudy
+{
+    // UrlValidator.GetUrlType 的结果
+    public enum UrlType
+    {
+        Network,
+        Local,
+        Invalid
+    }
+}
