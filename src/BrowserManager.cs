@@ -17,8 +17,8 @@ namespace vstoStudy
         {
             if (_env != null) return _env;
             // Later callers poll every 50 ms until the first creation finishes; if creation
-            // throws, _env stays null and they keep waiting.
-            if (_initing) { while (_env == null) await Task.Delay(50); return _env; }
+            // throws, they try again themselves.
+            if (_initing) { while (_initing) await Task.Delay(50); return _env ?? await GetEnvAsync(); }
 
             _initing = true;
             string userDataFolder = Path.Combine(
@@ -26,7 +26,8 @@ namespace vstoStudy
 
             // One user data folder under LocalApplicationData is shared by every pane, so all
             // panes share one environment.
-            _env = await CoreWebView2Environment.CreateAsync(null, userDataFolder, null);
+            try { _env = await CoreWebView2Environment.CreateAsync(null, userDataFolder, null); }
+            finally { _initing = false; }
             return _env;
         }
 
@@ -69,11 +70,11 @@ namespace vstoStudy
                     // The host name comes from the string hash, so it is unique only while hashes
                     // differ.
                     string hostName = "h_" + Math.Abs(dir.GetHashCode()).ToString();
-
-                    // 执行 WebView2 的映射 (虚拟域名 -> 本地文件夹)
-                    webView.CoreWebView2.SetVirtualHostNameToFolderMapping(hostName, dir, CoreWebView2HostResourceAccessKind.Allow);
                     hostMap[dir] = hostName;
                 }
+
+                // 执行 WebView2 的映射 (虚拟域名 -> 本地文件夹)，每个窗格各自映射
+                webView.CoreWebView2.SetVirtualHostNameToFolderMapping(hostMap[dir], dir, CoreWebView2HostResourceAccessKind.Allow);
                 return hostMap[dir];
             }
         }

@@ -33,12 +33,14 @@ namespace vstoStudy
         {
             string target = Path.Combine(PlayerTempRoot, "player");
             // Only the folder's existence is checked, so once it exists its contents are returned
-            // as they are and never refreshed.
+            // as they are and never refreshed; a copy that fails partway removes it again.
             if (!Directory.Exists(target))
             {
                 // 源位置：与应用同目录 VSTO 下的 player
                 string source = Path.Combine(FindVSTODirectory(), "player");
-                CopyDirectory(source, target, true);
+                bool complete = false;
+                try { complete = CopyDirectory(source, target, true); }
+                finally { if (!complete && Directory.Exists(target)) Directory.Delete(target, true); }
             }
             return target;
         }
@@ -50,7 +52,9 @@ namespace vstoStudy
             if (!Directory.Exists(target))
             {
                 string source = Path.Combine(FindVSTODirectory(), "swfplay");
-                CopyDirectory(source, target, true);
+                bool complete = false;
+                try { complete = CopyDirectory(source, target, true); }
+                finally { if (!complete && Directory.Exists(target)) Directory.Delete(target, true); }
             }
             return target;
         }
@@ -64,21 +68,24 @@ namespace vstoStudy
             return Path.GetDirectoryName(assemblyFile);
         }
 
-        private static void CopyDirectory(string sourceDir, string destinationDir, bool overwrite)
+        // Returns false when a file was skipped.
+        private static bool CopyDirectory(string sourceDir, string destinationDir, bool overwrite)
         {
+            bool complete = true;
             if (!Directory.Exists(destinationDir)) Directory.CreateDirectory(destinationDir);
             foreach (string file in Directory.GetFiles(sourceDir))
             {
                 string dest = Path.Combine(destinationDir, Path.GetFileName(file));
                 // A file that cannot be copied is skipped so the rest of the tree is still copied.
-                try { File.Copy(file, dest, overwrite); } catch { }
+                try { File.Copy(file, dest, overwrite); } catch { complete = false; }
             }
             foreach (string dir in Directory.GetDirectories(sourceDir))
             {
                 string dest = Path.Combine(destinationDir, Path.GetFileName(dir));
                 // Recurses so nested folders keep their layout under the destination.
-                CopyDirectory(dir, dest, overwrite);
+                complete &= CopyDirectory(dir, dest, overwrite);
             }
+            return complete;
         }
     }
 }

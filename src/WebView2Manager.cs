@@ -14,12 +14,12 @@ namespace vstoStudy
           {
             if (_env != null) return _env;
 
-            // Later callers poll every 50 ms until the first creation sets _env, so all share one
-            // environment.
+            // Later callers poll every 50 ms until the first creation ends, so all share one
+            // environment; if it throws, they try again themselves.
             if (_creating)
             {
-                while (_env == null) await Task.Delay(50);
-                return _env;
+                while (_creating) await Task.Delay(50);
+                return _env ?? await GetEnvAsync();
             }
 
             _creating = true;
@@ -30,7 +30,8 @@ namespace vstoStudy
 
             // A null browser folder selects the installed WebView2 runtime; the user data folder
             // is fixed under local app data.
-            _env = await CoreWebView2Environment.CreateAsync(null, userDataFolder);
+            try { _env = await CoreWebView2Environment.CreateAsync(null, userDataFolder); }
+            finally { _creating = false; }
             return _env;
         }
     }

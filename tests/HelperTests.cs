@@ -73,6 +73,13 @@ namespace tests
             Assert.True(File.Exists(Path.Combine(player, "index.html")));
             Assert.True(File.Exists(Path.Combine(player, "js", "app.js")));
             Assert.True(File.Exists(Path.Combine(swf, "index.html")));
+
+            // a file that can't be read is skipped; the next call copies again
+            Directory.Delete(player, true);
+            using (File.Open(Path.Combine(sub, "app.js"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                VRResourceManager.EnsurePlayerFolder();
+            VRResourceManager.EnsurePlayerFolder();
+            Assert.True(File.Exists(Path.Combine(player, "js", "app.js")));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading.Tasks;
 using Microsoft.Web.WebView2.WinForms;
 using vstoStudy;
@@ -22,6 +23,27 @@ namespace tests
         {
             string userData = Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "vstoStudy_WebView2");
+
+            // a file where the user data folder goes: every caller gets the error, and a later call
+            // creates the environment once the file is gone
+            if (Directory.Exists(userData)) Directory.Delete(userData, true);
+            File.WriteAllText(userData, "");
+            try
+            {
+                foreach (var type in new[] { typeof(BrowserManager), typeof(WebView2Manager) })
+                {
+                    type.GetField("_env", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                    var method = type.GetMethod("GetEnvAsync");
+                    var failed = Task.WhenAll((Task)method.Invoke(null, null), (Task)method.Invoke(null, null));
+                    Assert.Same(failed, await Task.WhenAny(failed, Task.Delay(5000)));
+                    Assert.True(failed.IsFaulted);
+                }
+            }
+            finally
+            {
+                File.Delete(userData);
+            }
+
             var browser = await Task.WhenAll(BrowserManager.GetEnvAsync(), BrowserManager.GetEnvAsync());
             var manager = await Task.WhenAll(WebView2Manager.GetEnvAsync(), WebView2Manager.GetEnvAsync());
 
@@ -63,6 +85,12 @@ namespace tests
             Assert.StartsWith("h_", host);
             Assert.Single(webView.CoreWebView2.VirtualHostFolders);
             Assert.Equal(dir, webView.CoreWebView2.VirtualHostFolders[host]);
+
+            // a second pane gets the same host, mapped on its own control
+            var other = new WebView2();
+            await BrowserManager.InitWebView(other);
+            Assert.Equal(host, BrowserManager.GetHost(other, dir));
+            Assert.Equal(dir, other.CoreWebView2.VirtualHostFolders[host]);
         }
     }
 }
