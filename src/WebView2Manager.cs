@@ -11,7 +11,7 @@ namespace vstoStudy
         private static bool _creating;
 
         public static async Task<CoreWebView2Environment> GetEnvAsync()
-          {
+        {
             if (_env != null) return _env;
 
             // Later callers poll every 50 ms until the first creation ends, so all share one
