@@ -19,8 +19,7 @@ namespace vstoStudy
                 Uri uri = new Uri(assemblyPath);
                 string localPath = uri.LocalPath;
                 // 获取该路径的目录部分
-                string directory = Path.GetDirectoryName(localPath);
-                return directory;
+                return Path.GetDirectoryName(localPath);
             }
             catch (Exception)
             {
@@ -34,7 +33,7 @@ namespace vstoStudy
             try
             {
                 // 获取当前打开的 PowerPoint 应用程序
-                Microsoft.Office.Interop.PowerPoint.Application pptApp = Globals.ThisAddIn.Application;
+                Application pptApp = Globals.ThisAddIn.Application;
                 // 获取当前活动的演示文稿
                 Presentation activePresentation = pptApp.ActivePresentation;
 
@@ -43,8 +42,7 @@ namespace vstoStudy
                     // 获取演示文稿的完整路径
                     string pptFullPath = activePresentation.FullName;
                     // 提取目录部分
-                    string pptDirectory = System.IO.Path.GetDirectoryName(pptFullPath);
-                    return pptDirectory;
+                    return Path.GetDirectoryName(pptFullPath);
                 }
                 else
                 {
