@@ -63,8 +63,8 @@ namespace vstoStudy
         {
             // CodeBase is the assembly's load location as a file URI, which can differ from
             // Location when shadow copying is used; LocalPath turns it into a plain path.
-            string baseDir = Assembly.GetExecutingAssembly().CodeBase;
-            string assemblyFile = new Uri(baseDir).LocalPath;
+            string codeBase = Assembly.GetExecutingAssembly().CodeBase;
+            string assemblyFile = new Uri(codeBase).LocalPath;
             return Path.GetDirectoryName(assemblyFile);
         }
 
